@@ -93,12 +93,13 @@ namespace Plugin.Tests
             logger.Error("Without exception");
             logger.Information("Amount {Amount}", 1.5m);
             logger.Warning("Warning");
+            logger.Fatal(exception, "Fatal");
 
             Assert.Equal(
                 new (string, string, Exception?)[]
                 {
                     ("ERROR", "With exception", exception), ("ERROR", "Without exception", null),
-                    ("INFO", "Amount 1,5", null), ("WARN", "Warning", null),
+                    ("INFO", "Amount 1,5", null), ("WARN", "Warning", null), ("ERROR", "Fatal", exception),
                 },
                 _log.Lines);
         }

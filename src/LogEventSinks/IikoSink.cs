@@ -23,12 +23,12 @@ namespace Plugin.LogEventSinks
         public void Emit(LogEvent logEvent)
         {
             var message = logEvent.RenderMessage(_formatProvider);
-            // Error events keep the exception when one is attached.
-            if (logEvent.Level == LogEventLevel.Error && logEvent.Exception != null)
+            // Error and Fatal events keep the exception when one is attached.
+            if (logEvent.Level >= LogEventLevel.Error && logEvent.Exception != null)
             {
                 PluginContext.Log.Error(message, logEvent.Exception);
             }
-            else if (logEvent.Level == LogEventLevel.Error)
+            else if (logEvent.Level >= LogEventLevel.Error)
             {
                 PluginContext.Log.Error(message);
             }
@@ -38,8 +38,8 @@ namespace Plugin.LogEventSinks
             }
             else
             {
-                // Every level other than Error and Information, including Debug, Verbose and
-                // Fatal, is written as Warn.
+                // Every level other than Error, Fatal and Information, including Debug and
+                // Verbose, is written as Warn.
                 PluginContext.Log.Warn(message);
             }
         }
