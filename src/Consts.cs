@@ -10,10 +10,6 @@ namespace Plugin
         public const string SentryDsn = "https://PUBLIC_KEY@sentry.example/15";
         public const string ElkUrl = "https://logs.example";
 
-        /// <summary>
-        /// Startup logs these values, while the logger's enrichers and Sentry options set their own
-        /// literals, so both places must change together.
-        /// </summary>
         public const string ReleaseVersion = "10.13.79";
         public const string ReleaseType = "dev";
 

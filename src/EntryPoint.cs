@@ -59,19 +59,19 @@ namespace Plugin
             Serilog.Log.Logger = new LoggerConfiguration()
                 // Добавляем теги: окружение, версию арма, проект (для sentry)
                 .Enrich
-                .WithProperty("ProjectName", "iiko-sailplay")
+                .WithProperty("ProjectName", Consts.ProjectName)
                 .Enrich
-                .WithProperty("SourceName", "plugin")
+                .WithProperty("SourceName", Consts.SourceName)
                 .Enrich
-                .WithProperty("ReleaseVersion", "10.13.79")
+                .WithProperty("ReleaseVersion", Consts.ReleaseVersion)
                 .Enrich
-                .WithProperty("ReleaseType", "dev")
+                .WithProperty("ReleaseType", Consts.ReleaseType)
                 .WriteTo
                 // Добавляем Sentry
                 .Sentry(options =>
                 {
                     // Обязательная конфигурация
-                    options.Dsn = "https://PUBLIC_KEY@sentry.example/15";
+                    options.Dsn = Consts.SentryDsn;
 
                     // Другие параметры, например:
                     // Настройка аналитических данных. Получение информации о пользователе, IP-адресе.
@@ -83,8 +83,8 @@ namespace Plugin
                     // Events at Information and above are kept as breadcrumbs, up to 200 per
                     // event; only Warning and above are sent as events.
                     options.MaxBreadcrumbs = 200;
-                    options.Environment = "dev";
-                    options.Release = "10.13.79";
+                    options.Environment = Consts.ReleaseType;
+                    options.Release = Consts.ReleaseVersion;
 
                     // Отправка хлебных крошек СРАЗУ!
                     options.MinimumBreadcrumbLevel =
